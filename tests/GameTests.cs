@@ -78,6 +78,7 @@ public class GameTests {
         Assert.Equal(Vector3.one, Scene.Find("BestScoreIcon1").transform.localScale);
         Assert.Equal(1, Logged("[ads] interstitial shown"));
         Assert.True(Get<UIScaler>("ShopBtn").enabled && !Get<UIRotater>("ShopBtn").enabled);
+        Assert.NotEqual(1f, Scene.Find("ShopBtn").transform.localScale.x);
     }
 
     [Fact]
@@ -88,6 +89,8 @@ public class GameTests {
         Do("Setting.SetPlayCount 10", "Setting.OnPromoClicked", "GameOver.OnGameOver 5 false false");
         Assert.False(Active("PromoIcon"));
         Assert.True(Get<UIRotater>("ShopBtn").enabled && !Get<UIScaler>("ShopBtn").enabled);
+        Do("wait 0.5");
+        Assert.Equal(45f, Scene.Find("ShopBtn").transform.localRotation.eulerAngles.z, 0);
     }
 
     [Fact]
@@ -106,6 +109,7 @@ public class GameTests {
         Do("Setting.SetPlayCount 7", "GameOver.OnGameOver 1 false false", "wait 0.2");
         Assert.True(over.withAdShowed);
         Assert.Equal(3, Logged("[ads] interstitial shown"));
+        Assert.Equal(1, Logged("[analytics] score score=50 continue=0"));
     }
 
     [Fact]
@@ -213,7 +217,9 @@ public class GameTests {
         Assert.Equal(new[] { new Vector2(-360f, -300f), new Vector2(360f, -300f), new Vector2(360f, 400f),
             new Vector2(-360f, 400f), new Vector2(-360f, -300f) }, Get<EdgeCollider2D>("Tutor").points);
         Assert.False(Active("PlayBtn"));
-        Do("wait 2.4");
+        Do("wait 3", "Tutor.SetActive false", "Tutor.SetActive true", "wait 0.9");
+        Assert.Equal(new Vector2(0f, 250f), Get<RectTransform>("Hand").anchoredPosition);
+        Do("wait 1.5");
         Assert.True(Active("Arrow"));
         Assert.Equal(90f, Get<RectTransform>("TouchLine").localRotation.eulerAngles.z, 1);
         Do("wait 5.4");
