@@ -33,10 +33,15 @@ public static class Scene {
     }
 
     /// <summary>
-    /// A fresh scene with empty PlayerPrefs. Its objects wake, in order, once all fields are set.
+    /// A fresh scene with empty PlayerPrefs, or on reload the scene loaded again with PlayerPrefs and
+    /// the services kept. Its objects wake, in order, once all fields are set.
     /// </summary>
-    public static void Build() {
-        Engine.Reset();
+    public static void Build(bool reload = false) {
+        if (reload) {
+            Engine.Unload();
+        } else {
+            Engine.Reset();
+        }
         GameObject scene = Make("Scene", null, false);
         GameObject prefabs = Make("Prefabs", scene, false);
 

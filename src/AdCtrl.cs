@@ -34,6 +34,22 @@ public class AdCtrl : MonoBehaviour
         EventCtrl.Instance.RemoveListener("PurchaseFinish", OnPurchaseFinish);
     }
 
+    void OnDestroy()
+    {
+        // The rewarded ad outlives the scene, so a reloaded scene's controller must not find these
+        // handlers still there.
+        RewardBasedVideoAd.Instance.OnAdRewarded -= HandleAdmobVideoRewarded;
+        RewardBasedVideoAd.Instance.OnAdClosed -= HandleAdmobRewardVideoClosed;
+        if (bannerView != null)
+        {
+            bannerView.Destroy();
+        }
+        if (interstitial != null)
+        {
+            interstitial.Destroy();
+        }
+    }
+
     void OnPurchaseFinish(object sender, object data)
     {
         Purchaser.PurchaseFinishEventData ret = (Purchaser.PurchaseFinishEventData)data;

@@ -37,6 +37,10 @@ namespace GoogleMobileAds.Api {
         public void Hide() {
             Engine.Print("[ads] banner hidden");
         }
+
+        public void Destroy() {
+            Engine.Print("[ads] banner destroyed");
+        }
     }
 
     public class InterstitialAd {
@@ -59,6 +63,11 @@ namespace GoogleMobileAds.Api {
             loaded = false;
             Engine.Print("[ads] interstitial shown");
             Engine.later.Add(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
+        }
+
+        public void Destroy() {
+            loaded = false;
+            Engine.Print("[ads] interstitial destroyed");
         }
     }
 

@@ -62,14 +62,25 @@ namespace UnityEngine {
         }
 
         /// <summary>
-        /// Unloads the scene (OnDisable runs), and forgets PlayerPrefs and the services' state.
+        /// Unloads the scene as a scene load does: OnDisable, then OnDestroy, runs. PlayerPrefs and
+        /// the services stay.
         /// </summary>
-        public static void Reset() {
+        public static void Unload() {
             foreach (GameObject o in objects.Where(o => o.transform.parent == null).ToArray()) {
                 o.SetActive(false);
             }
+            foreach (Behaviour b in Behaviours().Where(b => b.awoken)) {
+                Call(b, "OnDestroy");
+            }
             objects.Clear();
             routines.Clear();
+        }
+
+        /// <summary>
+        /// Unloads the scene, and forgets PlayerPrefs and the services' state.
+        /// </summary>
+        public static void Reset() {
+            Unload();
             later.Clear();
             log.Clear();
             PlayerPrefs.values.Clear();

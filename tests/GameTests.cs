@@ -261,6 +261,11 @@ public class GameTests {
         Do("wait 0.02");
         Assert.True(ads.IsRewardedVideoAvaiable());
         Assert.Equal(25, Setting.GetStarCount());
+        Scene.Build(reload: true);
+        Assert.Equal((1, 1), (Logged("[ads] banner destroyed"), Logged("[ads] interstitial destroyed")));
+        AdCtrl.Instance.ShowRewardVideo(true);
+        Do("wait 0.02");
+        Assert.Equal(50, Setting.GetStarCount());
     }
 
     [Fact]
