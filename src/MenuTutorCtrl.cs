@@ -242,7 +242,7 @@ public class MenuTutorCtrl : MonoBehaviour {
             tutorText.gameObject.SetActive(false);
 
             // Unit vector from the fingertip toward the dot, which points opposite to the drag.
-            Vector2 direction = ((Vector2)touchDot.anchoredPosition - (hand.anchoredPosition + FingerDeltaPos)).normalized;
+            Vector2 direction = (touchDot.anchoredPosition - (hand.anchoredPosition + FingerDeltaPos)).normalized;
 
             for (int i = 0; i < balls.Count; i++) {
                 balls[i].GetComponent<Rigidbody2D>().isKinematic = false;
